@@ -16,7 +16,7 @@ public class GameOverScreen : MonoBehaviour
         DistanceText.text = string.Format("{0:0.00}m", dist);
         BlossomText.text = string.Format("{0} x 300", blossoms);
         // Score is ten points per metre plus 300 per blossom, truncated: 12.34 m and 2 blossoms
-        // gives 423.
+        // gives 723.
         ScoreText.text = "Total Score: " + (int)(dist * 10 + blossoms * 300);
         StartCoroutine(AnimateScreen());
 

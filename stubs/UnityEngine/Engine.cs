@@ -190,7 +190,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float timeScale = 1;
-        public static float time { get; private set; }
+        public static float time { get; internal set; }
         public static float deltaTime { get; private set; }
 
         internal static void Advance(float seconds)
@@ -260,6 +260,7 @@ namespace UnityEngine
         public static void Load(int level, Action build)
         {
             levels[level] = build;
+            Time.time = 0;
             LoadLevel(level);
         }
 
