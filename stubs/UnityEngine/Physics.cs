@@ -30,7 +30,7 @@ namespace UnityEngine
 
     static class Physics
     {
-        internal static HashSet<Collider[]> touching = new HashSet<Collider[]>();
+        internal static List<Collider[]> touching = new List<Collider[]>();
 
         internal static void Step()
         {
@@ -41,7 +41,7 @@ namespace UnityEngine
                 body.transform.position += body.velocity * Time.deltaTime;
             }
             var all = Engine.objects.Where(g => g.live).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
-            var now = new HashSet<Collider[]>();
+            var now = new List<Collider[]>();
             foreach (Collider a in all.Where(c => c.GetComponent<Rigidbody>() != null))
                 foreach (Collider b in all.Where(b => b != a && !Has(now, b, a) && Touch(a, b)))
                 {
@@ -55,7 +55,7 @@ namespace UnityEngine
             touching = now;
         }
 
-        static bool Has(HashSet<Collider[]> pairs, Collider a, Collider b) { return pairs.Any(p => p[0] == a && p[1] == b); }
+        static bool Has(List<Collider[]> pairs, Collider a, Collider b) { return pairs.Any(p => p[0] == a && p[1] == b); }
 
         static void Enter(Collider c, Collider other)
         {
