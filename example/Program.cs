@@ -21,10 +21,12 @@ public static class Program
             double now = clock.Elapsed.TotalSeconds;
             Engine.Step((float)(now - last));
             last = now;
-            if (now - shown > 0.2 && Level.Screen() != line)
+            if (now - shown > 0.2)
             {
                 shown = now;
-                Console.WriteLine(line = Level.Screen());
+                string screen = Level.Screen();
+                if (screen != line)
+                    Console.WriteLine(line = screen);
             }
             Thread.Sleep(15);
         }

@@ -10,6 +10,7 @@ public class GameTests
     GameManager game;
     Trail vine;
     Transform bean, pete;
+    BeanFollower spawner;
     FollowTarget follow;
 
     public GameTests()
@@ -19,6 +20,7 @@ public class GameTests
         game = GameManager.ins;
         vine = game.MainVine;
         bean = vine.PlayerPtr;
+        spawner = bean.GetComponent<BeanFollower>();
         pete = game.PeteRenderer.transform;
         follow = game.MainCam.GetComponent<FollowTarget>();
         Run(0.1f);
@@ -131,7 +133,7 @@ public class GameTests
     public void StalkStopsGrowingAfterItsGrowLength()
     {
         Press(KeyCode.D);
-        var stalk = Object.Instantiate(bean.GetComponent<BeanFollower>().StalkPrefab, new Vector3(20, 0, 0), Quaternion.identity);
+        var stalk = Object.Instantiate(spawner.StalkPrefab, new Vector3(20, 0, 0), Quaternion.identity);
         Run(stalk.GrowLength - 0.1f);
         Assert.True(stalk.enabled && stalk.TargetTrail.enabled);
         Run(0.2f);
@@ -188,7 +190,7 @@ public class GameTests
     public void TouchingABlossomCountsItAndRemovesIt()
     {
         Press(KeyCode.D);
-        var blossom = Object.Instantiate(bean.GetComponent<BeanFollower>().CherryBlossomPrefab, pete.position, Quaternion.identity);
+        var blossom = Object.Instantiate(spawner.CherryBlossomPrefab, pete.position, Quaternion.identity);
         Run(0.1f);
         Assert.Equal(1, game.BlossomCounter);
         Assert.Contains("| x1 |", Level.Screen());
@@ -201,12 +203,12 @@ public class GameTests
     {
         Press(KeyCode.D);
         Vector3 cam = game.MainCam.transform.position;
-        Object.Instantiate(bean.GetComponent<BeanFollower>().StalkPrefab, pete.position, Quaternion.identity);
+        Object.Instantiate(spawner.StalkPrefab, pete.position, Quaternion.identity);
         Run(0.05f);
         Assert.Equal(game.HitColor, game.MainCam.backgroundColor);
         Assert.Equal(0.25f, game.PeteRenderer.color.a);
         Assert.NotEqual(cam, game.MainCam.transform.position);
-        Object.Instantiate(bean.GetComponent<BeanFollower>().StalkPrefab, pete.position, Quaternion.identity);
+        Object.Instantiate(spawner.StalkPrefab, pete.position, Quaternion.identity);
         Run(1);
         Assert.EndsWith("| Life | Life | Empty", Level.Screen());
         Assert.Equal(2, game.Lives);
@@ -216,7 +218,7 @@ public class GameTests
     public void FourthHitEndsTheGameAndShowsTheEndScreenLineByLine()
     {
         Press(KeyCode.D);
-        bean.GetComponent<BeanFollower>().StopAllCoroutines();
+        spawner.StopAllCoroutines();
         Run(4);
         for (int i = 2; i >= 0; i--)
         {
@@ -228,7 +230,7 @@ public class GameTests
         game.GetHit();
         Run(0.5f);
         Assert.False(game.GameUI.activeSelf || vine.enabled || follow.enabled);
-        Assert.False(bean.GetComponent<BeanFollower>().enabled || pete.GetComponent<Player>().enabled);
+        Assert.False(spawner.enabled || pete.GetComponent<Player>().enabled);
         float y = pete.position.y;
         Run(3);
         Assert.True(pete.position.y < y - 1);
@@ -292,7 +294,7 @@ public class GameTests
     public void BlossomAnimatorSpeedIsScaledBySpeedModifier()
     {
         game.SpeedModifier = 2;
-        var blossom = Object.Instantiate(bean.GetComponent<BeanFollower>().CherryBlossomPrefab, new Vector3(20, 0, 0), Quaternion.identity);
+        var blossom = Object.Instantiate(spawner.CherryBlossomPrefab, new Vector3(20, 0, 0), Quaternion.identity);
         Assert.Equal(2, blossom.GetComponent<Animator>().speed);
     }
 }

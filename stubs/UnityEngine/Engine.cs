@@ -271,12 +271,12 @@ namespace UnityEngine
             Time.Advance(seconds);
             down = pressed;
             pressed = new HashSet<KeyCode>();
-            foreach (MonoBehaviour b in Running().Where(b => !b.started))
+            foreach (MonoBehaviour b in Behaviours(objects).Where(b => b.enabled && !b.started))
             {
                 b.started = true;
                 Send(b, "Start");
             }
-            foreach (MonoBehaviour b in Running())
+            foreach (MonoBehaviour b in Behaviours(objects).Where(b => b.enabled))
                 Send(b, "Update");
             foreach (Coroutine c in routines.ToList().Where(c => c.owner.gameObject.live))
                 c.Step();
@@ -312,13 +312,13 @@ namespace UnityEngine
 
         internal static void Awake(int first)
         {
-            foreach (MonoBehaviour b in objects.Skip(first).Where(g => g.live).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour b in Behaviours(objects.Skip(first)))
                 Send(b, "Awake");
         }
 
-        static List<MonoBehaviour> Running()
+        static List<MonoBehaviour> Behaviours(IEnumerable<GameObject> from)
         {
-            return objects.Where(g => g.live).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
+            return from.Where(g => g.live).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
         }
 
         static void Drop(GameObject g)
