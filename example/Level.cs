@@ -93,7 +93,7 @@ public static class Level
         stalk.Speed = 1.5f;
         stalk.GrowLength = 0.6f;
         stalk.Frequency = 4;
-        stalk.Magnitude = 2;
+        stalk.Magnitude = 120;
         stalk.TargetTrail = Add<Trail>("StalkTrail", stalk.transform);
         stalk.TargetTrail.tag = "Thorn";
         stalk.TargetTrail.PlayerPtr = stalk.transform;

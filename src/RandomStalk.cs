@@ -28,7 +28,7 @@ public class RandomStalk : MonoBehaviour
     {
         transform.Translate(Vector3.up * Time.deltaTime * Speed * GameManager.ins.SpeedModifier);
         // Random factors are drawn every frame, so the wobble is jittery rather than a clean sine.
-        transform.Rotate(new Vector3(0, 0, Mathf.Sin(Time.time * Frequency * Random.Range(0.3f, 1f)) * (Magnitude * Random.Range(0.3f, 1f))));
+        transform.Rotate(new Vector3(0, 0, Mathf.Sin(Time.time * Frequency * Random.Range(0.3f, 1f)) * (Magnitude * Random.Range(0.3f, 1f)) * Time.deltaTime));
 	}
 
     void Stop()

@@ -146,6 +146,22 @@ public class GameTests
     }
 
     [Fact]
+    public void StalkCurlsAlikeAtAnyFrameRate()
+    {
+        Assert.InRange(StalkTurn(240) / StalkTurn(30), 0.5f, 2);
+    }
+
+    static float StalkTurn(int fps)
+    {
+        Engine.Load(0, Level.Build);
+        Press(KeyCode.D);
+        var stalk = Object.Instantiate(GameManager.ins.MainVine.PlayerPtr.GetComponent<BeanFollower>().StalkPrefab, new Vector3(20, 0, 0), Quaternion.identity);
+        for (int i = 0; i < fps / 2; i++)
+            Engine.Step(1f / fps);
+        return Quaternion.Angle(Quaternion.identity, stalk.transform.rotation);
+    }
+
+    [Fact]
     public void PeteRunsAlongTheVineThreeSecondsAfterTheStart()
     {
         Press(KeyCode.D);
