@@ -40,7 +40,7 @@ public class BeanFollower : MonoBehaviour
             {
                 // The sub-stalk is placed at z 0.5 and blossoms at 0.1, which keeps their depth
                 // order against the main vine.
-                var subTrail = Instantiate(StalkPrefab, new Vector3(point.Pos.x, point.Pos.y, 0.5f), Quaternion.identity) as RandomStalk;
+                var subTrail = Instantiate(StalkPrefab, new Vector3(point.Pos.x, point.Pos.y, 0.5f), Quaternion.identity);
                 subTrail.transform.rotation = point.Rot * Quaternion.Euler(0,0, 90 * dir);
                 StartCoroutine(OffsetSubTrail(subTrail, point, dir));
             }
@@ -49,7 +49,7 @@ public class BeanFollower : MonoBehaviour
                 // Blossoms get an extra delay that shrinks with speed: at modifier 2 it is half a
                 // second.
                 yield return new WaitForSeconds(1f / GameManager.ins.SpeedModifier);
-                Transform blossom = Instantiate(CherryBlossomPrefab, new Vector3(point.Pos.x, point.Pos.y, 0.1f), point.Rot * Quaternion.Euler(0, 0, 90 * dir)) as Transform;
+                Transform blossom = Instantiate(CherryBlossomPrefab, new Vector3(point.Pos.x, point.Pos.y, 0.1f), point.Rot * Quaternion.Euler(0, 0, 90 * dir));
                 StartCoroutine(OffsetBlossom(blossom, point, dir));
             }
 
