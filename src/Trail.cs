@@ -89,10 +89,7 @@ public class Trail : MonoBehaviour
         float width = 0.5f;
         float maxWidth = 0;
 
-        float lastTime = 0;
         float timeMarcher = 0;
-        // distOffset is computed but not used below.
-        float distOffset = (1f / (trailPoints[trailPoints.Count - 1].TimeAlive - trailPoints[0].TimeAlive));
 
         TotalDistanceTraveled = 0;
 
@@ -109,11 +106,10 @@ public class Trail : MonoBehaviour
                 timeMarcher = trailPoints[i].Length / DistBetweenPoints;
             }
 
-            lastTime = trailPoints[i].TimeAlive;
             TotalDistanceTraveled += trailPoints[i].Length;
             // Width comes from point age: older points are wider, reaching full size after
             // ScalingLength seconds through GrowthCurve.
-            maxWidth = lastTime / ScalingLength;
+            maxWidth = trailPoints[i].TimeAlive / ScalingLength;
             maxWidth = Mathf.SmoothStep(Size[0], Size[1], GrowthCurve.Evaluate(maxWidth));
 
             helper.position = trailPoints[i].Pos;
